@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using FolderCompare.ViewModels.TreeView;
 
 namespace FolderCompare.Views;
 
