@@ -1,9 +1,11 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using FolderCompare.Infrastructure;
 using FolderCompare.Models;
 using FolderCompare.ViewModels;
 
@@ -80,11 +82,8 @@ namespace FolderCompare.Views
         private static string FormatSize(long? bytes)
         {
             if (bytes == null) return string.Empty;
-            // Integer division truncates, so 1536 gives "1 KB" and 1048575 gives "1023 KB". The
-            // grid cells show raw bytes, so copied text can differ from what is shown.
-            return bytes < 1024 ? $"{bytes} B"
-                 : bytes < 1048576 ? $"{bytes / 1024} KB"
-                 : $"{bytes / 1048576} MB";
+            // The size cells render through the same converter, so the copied text is what is shown.
+            return (string)new FileSizeConverter().Convert(bytes, typeof(string), null, CultureInfo.InvariantCulture);
         }
 
         protected override void OnPreviewMouseRightButtonDown(MouseButtonEventArgs e)
