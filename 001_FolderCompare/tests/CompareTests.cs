@@ -31,18 +31,9 @@ public class CompareTests
         return t;
     }
 
-    /// <summary>Scans both roots and compares them as MainViewModel does.</summary>
     private static async Task<Dictionary<string, CompareStatus>> Compare(
-        TempFolders t, CompareOptions options, CompareEngine? engine = null)
-    {
-        var scanner = new FolderScanService();
-        var noProgress = new Progress<int>(_ => { });
-        var entries1 = await scanner.ScanAsync(t.Folder1, noProgress);
-        var entries2 = await scanner.ScanAsync(t.Folder2, noProgress);
-        engine ??= new CompareEngine(new FileHashService());
-        var results = await engine.CompareAsync(entries1, entries2, options, noProgress);
-        return results.ToDictionary(r => r.RelativePath, r => r.Status);
-    }
+        TempFolders t, CompareOptions options, CompareEngine? engine = null) =>
+        (await t.CompareAsync(options, engine)).ToDictionary(r => r.RelativePath, r => r.Status);
 
     [Fact]
     public async Task NoOption_PairsByRelativePath()

@@ -16,19 +16,14 @@ public class ExportTests
         TempFolders.Write(t.Folder1, Quoted, "abc");
         TempFolders.Write(t.Folder2, Quoted, "abcd");
         TempFolders.Write(t.Folder1, "only1.txt", "12345");
-        var scanner = new FolderScanService();
-        var noProgress = new Progress<int>(_ => { });
-        return await new CompareEngine(new FileHashService()).CompareAsync(
-            await scanner.ScanAsync(t.Folder1, noProgress),
-            await scanner.ScanAsync(t.Folder2, noProgress),
-            new CompareOptions(), noProgress);
+        return await t.CompareAsync(new CompareOptions());
     }
 
     [Fact]
     public async Task Csv_QuotesPathsAndWritesSizesDatesAndLabels()
     {
         using var t = new TempFolders();
-        var file = Path.Combine(t.Folder2, "..", "out.csv");
+        var file = Path.Combine(t.Root, "out.csv");
 
         await new ExportService().ExportToCsvAsync(await Results(t), file);
 
@@ -46,7 +41,7 @@ public class ExportTests
     public async Task Xlsx_ReadsBackHeaderValuesAndResult()
     {
         using var t = new TempFolders();
-        var file = Path.Combine(t.Folder2, "..", "out.xlsx");
+        var file = Path.Combine(t.Root, "out.xlsx");
 
         await new ExportService().ExportToExcelAsync(await Results(t), file);
 

@@ -1,3 +1,5 @@
+using FolderCompare.Models;
+using FolderCompare.Services;
 using Xunit;
 
 // FolderScanService's exclusions and FolderSizeCache are static, so tests must not run at once.
@@ -12,10 +14,10 @@ public sealed class TempFolders : IDisposable
 {
     public static readonly DateTime Time = new(2024, 1, 2, 3, 4, 5);
 
-    private readonly string _root = Path.Combine(Path.GetTempPath(), "fc-" + Guid.NewGuid().ToString("N"));
+    public string Root { get; } = Path.Combine(Path.GetTempPath(), "fc-" + Guid.NewGuid().ToString("N"));
 
-    public string Folder1 => Path.Combine(_root, "one");
-    public string Folder2 => Path.Combine(_root, "two");
+    public string Folder1 => Path.Combine(Root, "one");
+    public string Folder2 => Path.Combine(Root, "two");
 
     public TempFolders()
     {
@@ -31,5 +33,16 @@ public sealed class TempFolders : IDisposable
         File.SetLastWriteTime(path, time ?? Time);
     }
 
-    public void Dispose() => Directory.Delete(_root, recursive: true);
+    /// <summary>Scans both roots and compares them as MainViewModel does.</summary>
+    public async Task<List<CompareResult>> CompareAsync(CompareOptions options, CompareEngine? engine = null)
+    {
+        var scanner = new FolderScanService();
+        var noProgress = new Progress<int>(_ => { });
+        var entries1 = await scanner.ScanAsync(Folder1, noProgress);
+        var entries2 = await scanner.ScanAsync(Folder2, noProgress);
+        engine ??= new CompareEngine(new FileHashService());
+        return await engine.CompareAsync(entries1, entries2, options, noProgress);
+    }
+
+    public void Dispose() => Directory.Delete(Root, recursive: true);
 }
