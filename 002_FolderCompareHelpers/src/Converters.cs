@@ -56,8 +56,8 @@ namespace FolderCompare.Helpers
         private static int _dragSourceIndex;
 
         /// <summary>
-        /// The source row and its index are captured here, at press time. The drop later works from
-        /// this index rather than from the dragged data.
+        /// The source row and its index are captured here, at press time. The drop later checks the
+        /// row against the dragged data and moves its item by its place in the collection.
         /// </summary>
         private static void Grid_MouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -81,7 +81,11 @@ namespace FolderCompare.Helpers
         {
             if (sender is not DataGrid grid) return;
             var targetRow = FindAncestor<DataGridRow>((DependencyObject)e.OriginalSource);
-            if (targetRow == null || _dragSource == null) return;
+            // The static source is only this drop's row when it belongs to this grid and is the
+            // dragged data; a row from another grid, or outside data after a click, moves nothing.
+            if (targetRow == null || _dragSource == null
+                || ItemsControl.ItemsControlFromItemContainer(_dragSource) != grid
+                || e.Data.GetData(typeof(CompareResult)) != _dragSource.DataContext) return;
 
             int targetIndex = grid.ItemContainerGenerator.IndexFromContainer(targetRow);
             // Dropping a row onto itself, or onto a spot with no row container, leaves the list
@@ -93,11 +97,15 @@ namespace FolderCompare.Helpers
             // pending source.
             if (grid.ItemsSource is System.Collections.ObjectModel.ObservableCollection<CompareResult> items)
             {
-                var item = items[_dragSourceIndex];
+                // Row indexes follow the grid's sorted view, so both positions are taken from the
+                // collection itself.
+                var item = (CompareResult)_dragSource.DataContext;
+                int sourceIndex = items.IndexOf(item);
+                targetIndex = items.IndexOf((CompareResult)targetRow.DataContext);
                 // The item is removed before it is inserted, so targetIndex counts positions in
                 // the shortened list. For example, moving index 1 to target 3 puts the item at
                 // index 3 of the final list.
-                items.RemoveAt(_dragSourceIndex);
+                items.RemoveAt(sourceIndex);
                 items.Insert(targetIndex, item);
             }
             _dragSource = null;

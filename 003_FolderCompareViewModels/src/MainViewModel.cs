@@ -33,7 +33,6 @@ namespace FolderCompare.ViewModels
         [ObservableProperty] private int _progressValue;
 
         private CancellationTokenSource? _cts;
-        private bool _folderChangedAfterCompare;
 
         private string Folder1Path => FolderPanelViewModel.FolderPath1;
         private string Folder2Path => FolderPanelViewModel.FolderPath2;
@@ -53,15 +52,21 @@ namespace FolderCompare.ViewModels
             LogViewModel = logViewModel;
             FolderPanelViewModel = folderPanelViewModel;
 
-            // A path change re-evaluates CanCompare, drops any active filter on the grid and marks
-            // the options for reset on the next Compare.
+            // A path change re-evaluates CanCompare, drops any active filter on the grid and clears
+            // every comparison checkbox, so a new folder pair starts with a name-only comparison
+            // unless the user ticks options again.
             FolderPanelViewModel.PropertyChanged += (_, e) =>
             {
                 if (e.PropertyName is nameof(FolderPanelViewModel.FolderPath1) or nameof(FolderPanelViewModel.FolderPath2))
                 {
                     CompareCommand.NotifyCanExecuteChanged();
                     GridViewModel.ShowAll();
-                    _folderChangedAfterCompare = true;
+                    CompareFileSize = false;
+                    CompareFileDate = false;
+                    CompareFileVersion = false;
+                    CompareFileContent = false;
+                    CompareFolderSize = false;
+                    CompareFolderDate = false;
                 }
             };
         }
@@ -69,28 +74,15 @@ namespace FolderCompare.ViewModels
         [RelayCommand(CanExecute = nameof(CanCompare))]
         private async Task CompareAsync()
         {
-            // Changing either folder path after a run resets every comparison checkbox, so a new
-            // folder pair always starts with a name-only comparison unless the user ticks options
-            // again.
-            if (_folderChangedAfterCompare)
-            {
-                CompareFileSize = false;
-                CompareFileDate = false;
-                CompareFileVersion = false;
-                CompareFileContent = false;
-                CompareFolderSize = false;
-                CompareFolderDate = false;
-                _folderChangedAfterCompare = false;
-            }
             // A fresh token source per run; Cancel reaches the scanner and engine only through
             // this token while IsComparing is true.
             _cts = new CancellationTokenSource();
             IsComparing = true;
             ProgressValue = 0;
 
-            // Options is copied from the checkbox properties only here, after any reset above, so
-            // the engine sees the values as they stand at the start of this run; ticks changed
-            // during a run do not reach it.
+            // Options is copied from the checkbox properties only here, so the engine sees the
+            // values as they stand at the start of this run; ticks changed during a run do not
+            // reach it.
             UpdateOptions();
             LogViewModel.Add(LogLevel.Info, $"Comparison started: '{Folder1Path}'  vs  '{Folder2Path}'");
 

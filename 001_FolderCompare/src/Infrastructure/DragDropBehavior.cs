@@ -70,7 +70,11 @@ namespace FolderCompare.Infrastructure
             if (sender is not DataGrid grid) return;
 
             var targetRow = FindAncestor<DataGridRow>((DependencyObject)e.OriginalSource);
-            if (targetRow == null || _dragSource == null) return;
+            // The static source is only this drop's row when it belongs to this grid and is the
+            // dragged data; a row from another grid, or outside data after a click, moves nothing.
+            if (targetRow == null || _dragSource == null
+                || ItemsControl.ItemsControlFromItemContainer(_dragSource) != grid
+                || e.Data.GetData(typeof(CompareResult)) != _dragSource.DataContext) return;
 
             int targetIndex = grid.ItemContainerGenerator.IndexFromContainer(targetRow);
             // Dropping onto the source row, or onto a row with no index, does nothing.
@@ -80,8 +84,12 @@ namespace FolderCompare.Infrastructure
             // of CompareResult; other sources are left unchanged.
             if (grid.ItemsSource is ObservableCollection<CompareResult> collection)
             {
-                var item = collection[_dragSourceIndex];
-                collection.RemoveAt(_dragSourceIndex);
+                // Row indexes follow the grid's sorted view, so both positions are taken from the
+                // collection itself.
+                var item = (CompareResult)_dragSource.DataContext;
+                int sourceIndex = collection.IndexOf(item);
+                targetIndex = collection.IndexOf((CompareResult)targetRow.DataContext);
+                collection.RemoveAt(sourceIndex);
                 // After RemoveAt, the target index is reused unchanged, so a row dragged downward
                 // lands at the target's position and the target shifts up one.
                 collection.Insert(targetIndex, item);

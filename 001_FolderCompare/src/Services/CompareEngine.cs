@@ -102,6 +102,9 @@ public class CompareEngine(IFileHashService hasher) : ICompareEngine
             }
         }
 
+        // A skipped last path bypasses the report above, so completion is reported here too.
+        if (total > 0) progress.Report(100);
+
         // Results follow path order, so a folder sorts just before its contents.
         return rawResults.OrderBy(r => r.RelativePath, StringComparer.OrdinalIgnoreCase).ToList();
     }

@@ -38,7 +38,6 @@ public partial class MainViewModel : ObservableObject
     [ObservableProperty] private int _progressValue;
 
     private CancellationTokenSource? _cts;
-    private bool _folderChangedAfterCompare;
 
     public MainViewModel(
         IFolderScanService scanner,
@@ -60,7 +59,7 @@ public partial class MainViewModel : ObservableObject
         LoadExclusions();
 
         // Any change to either path re-evaluates whether Compare can run, resets the grid filter
-        // and marks the options for reset on the next compare.
+        // and clears the options, so a new pair starts with all checks off until they are ticked.
         FolderPanelViewModel.PropertyChanged += (_, e) =>
         {
             if (e.PropertyName is nameof(FolderPanelViewModel.FolderPath1)
@@ -69,7 +68,12 @@ public partial class MainViewModel : ObservableObject
                 CompareCommand.NotifyCanExecuteChanged();
                 GridViewModel.ShowAll();
 
-                _folderChangedAfterCompare = true;
+                CompareFileSize = false;
+                CompareFileDate = false;
+                CompareFileVersion = false;
+                CompareFileContent = false;
+                CompareFolderSize = false;
+                CompareFolderDate = false;
             }
         };
     }
@@ -89,19 +93,6 @@ public partial class MainViewModel : ObservableObject
                 MessageBoxButton.OK,
                 MessageBoxImage.Warning);
             return;
-        }
-
-        // A folder change since the last run resets every comparison option before this run, so a
-        // new pair starts with all checks off even if they were ticked after the change.
-        if (_folderChangedAfterCompare)
-        {
-            CompareFileSize = false;
-            CompareFileDate = false;
-            CompareFileVersion = false;
-            CompareFileContent = false;
-            CompareFolderSize = false;
-            CompareFolderDate = false;
-            _folderChangedAfterCompare = false;
         }
 
         _cts = new CancellationTokenSource();
@@ -309,8 +300,9 @@ public partial class MainViewModel : ObservableObject
                 return true;
             }
 
-            // The parent is checked with a separator appended so a sibling sharing a prefix, such
-            // as "C:\Data2" against "C:\Data", is not treated as nested.
+            // The parent is checked with a separator appended, unless it ends in one as a drive root
+            // does, so a sibling sharing a prefix, such as "C:\Data2" against "C:\Data", is not
+            // treated as nested.
             if (IsInside(p2, p1))
             {
                 reason = $"Folder 2 is inside Folder 1.\n\n{p1}\n{p2}\n\n" +
@@ -342,7 +334,8 @@ public partial class MainViewModel : ObservableObject
     /// check first.
     /// </summary>
     private static bool IsInside(string child, string parent) =>
-        child.StartsWith(parent + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+        child.StartsWith(Path.EndsInDirectorySeparator(parent) ? parent : parent + Path.DirectorySeparatorChar,
+            StringComparison.OrdinalIgnoreCase);
 
     /// <summary>
     /// Copies the checkbox states into the shared options object just before the engine runs, so

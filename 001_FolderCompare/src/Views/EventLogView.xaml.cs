@@ -8,13 +8,22 @@ namespace FolderCompare.Views;
 /// <summary>Code-behind for <see cref="EventLogView"/>; scrolls to the first entry whenever the log collection changes.</summary>
 public partial class EventLogView : UserControl
 {
+    /// <summary>Kept so the handler can be detached from a view model that is replaced.</summary>
+    private NotifyCollectionChangedEventHandler? _autoScroll;
+
     /// <summary>Initialises the component; attaches auto-scroll whenever the DataContext changes.</summary>
     public EventLogView()
     {
         InitializeComponent();
 
-        // Attach the auto-scroll handler to the view model assigned as DataContext
-        DataContextChanged += (_, _) => AttachAutoScroll();
+        // Attach the auto-scroll handler to the view model assigned as DataContext, after detaching
+        // it from the one before, so a replaced view model neither keeps this view nor scrolls it.
+        DataContextChanged += (_, e) =>
+        {
+            if (e.OldValue is LogViewModel old)
+                ((INotifyCollectionChanged)old.LogEntries).CollectionChanged -= _autoScroll;
+            AttachAutoScroll();
+        };
     }
 
     /// <summary>
@@ -25,7 +34,7 @@ public partial class EventLogView : UserControl
     {
         if (DataContext is not LogViewModel vm) return;
 
-        ((INotifyCollectionChanged)vm.LogEntries).CollectionChanged += (_, _) =>
+        _autoScroll = (_, _) =>
         {
             // Posted to dispatcher so the item is measured before ScrollIntoView is called
             Dispatcher.InvokeAsync(() =>
@@ -36,5 +45,6 @@ public partial class EventLogView : UserControl
                     LogList.ScrollIntoView(vm.LogEntries[0]);
             });
         };
+        ((INotifyCollectionChanged)vm.LogEntries).CollectionChanged += _autoScroll;
     }
 }

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Navigation;
 using FolderCompare.Infrastructure;
@@ -75,6 +76,9 @@ public partial class MainWindow : Window
         // While Alt is held, WPF reports Key.System and puts the real key in SystemKey. Without
         // this, the Alt+letter toggles would never match.
         var key = e.Key == Key.System ? e.SystemKey : e.Key;
+
+        // In a text box a Shift+letter or Shift+digit is a typed character, not a shortcut.
+        if (shift && e.OriginalSource is TextBox && key is not (Key.Left or Key.Right)) return;
 
         // ── Enter : Compare, Shift+1 / Shift+2 : Browse, Escape : Cancel ───────────
         if (plain && key == Key.Enter)  { if (vm.CompareCommand.CanExecute(null)) vm.CompareCommand.Execute(null); e.Handled = true; return; }
