@@ -21,7 +21,7 @@ public partial class EventLogView : UserControl
         DataContextChanged += (_, e) =>
         {
             if (e.OldValue is LogViewModel old)
-                ((INotifyCollectionChanged)old.LogEntries).CollectionChanged -= _autoScroll;
+                old.LogEntries.CollectionChanged -= _autoScroll;
             AttachAutoScroll();
         };
     }
@@ -45,6 +45,6 @@ public partial class EventLogView : UserControl
                     LogList.ScrollIntoView(vm.LogEntries[0]);
             });
         };
-        ((INotifyCollectionChanged)vm.LogEntries).CollectionChanged += _autoScroll;
+        vm.LogEntries.CollectionChanged += _autoScroll;
     }
 }
