@@ -230,8 +230,8 @@ public partial class MainViewModel : ObservableObject
     [RelayCommand]
     private async Task ExportAsync()
     {
-        // C:\ drive root
-        var cDriveRoot = Path.GetPathRoot(
+        // Root of the system drive, C:\ when none can be derived
+        var systemDriveRoot = Path.GetPathRoot(
             Environment.GetFolderPath(Environment.SpecialFolder.System)) ?? "C:\\";
 
         var dialog = new Microsoft.Win32.SaveFileDialog
@@ -239,7 +239,7 @@ public partial class MainViewModel : ObservableObject
             Title = "Export Comparison Results",
             Filter = "Excel Workbook (*.xlsx)|*.xlsx|CSV File (*.csv)|*.csv",
             FileName = $"FolderCompare_{DateTime.Now:yyyyMMdd_HHmmss}",
-            InitialDirectory = cDriveRoot
+            InitialDirectory = systemDriveRoot
         };
 
         if (dialog.ShowDialog() != true) return;
